@@ -68,11 +68,11 @@ public static class Level0 {
 
 		granny.growItems = new[] {
 			Item("Fire", 0, new[] { 5, 5, 5, 5, 5, 5 }, fire, fireplace),
-			Item("Food", 1, new[] { 0, 6, 6, 0, 0, 0 }, Make("Rice", items, new Vector3(0.6f, 0.4f, -0.4f), false), sushi),
-			Item("Family", 2, new[] { 10, 0, 4, 10, 0, 10 }, family),
+			Item("Food", 1, new[] { 0, 6, 6, 4, 4, 4 }, Make("Rice", items, new Vector3(0.6f, 0.4f, -0.4f), false), sushi),
+			Item("Family", 2, new[] { 10, 10, 4, 10, 4, 10 }, family),
 			Item("Blanket", 3, new[] { 0, 8, 8, 8, 8, 0 }, blanket, bigBed),
 			Item("Ice", 4, new[] { 0, 0, 0, 0, 0, 0 }, Make("Ice", items, new Vector3(1, 0.4f, -0.2f), false), Make("IceBag", items, new Vector3(1, 0.4f, -0.2f), false)),
-			Item("Herb", 5, new[] { 0, 0, 7, 0, 7, 0 }, Make("Plant", items, new Vector3(-0.8f, 0.4f, -0.3f), false), Make("Glass", items, new Vector3(-0.7f, 0.4f, -0.3f), false)),
+			Item("Herb", 5, new[] { 0, 7, 7, 0, 7, 0 }, Make("Plant", items, new Vector3(-0.8f, 0.4f, -0.3f), false), Make("Glass", items, new Vector3(-0.7f, 0.4f, -0.3f), false)),
 		};
 	}
 

@@ -458,7 +458,7 @@ public class GrannyGrowSick : MonoBehaviour {
 			
 				if (item.level < item.healthPoints.Length && item.healthPoints[item.level] > 0) {
 					if (HealUpAndAnimateItem (ref item, ref sequence)) {
-						health.SetValueCurrent (Mathf.Min (health.valueCurrent + item.healthPoints[item.level], 100));
+						health.SetValueCurrent (Mathf.Min (health.valueCurrent + item.healthPoints[1], 100));
 						if (item.level < item.healthPoints.Length) {
 							healthValue += item.healthPoints[item.level];
 						}
