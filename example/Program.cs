@@ -39,6 +39,11 @@ public static class Program {
 		Host.RegisterLevel(0, Level0.Build);
 		Application.LoadLevel(0);
 		while (clock < 600 && (moves.Count > 0 || clock - lastChange < 60)) {
+			if (game != Level0.granny) {
+				game = Level0.granny;
+				turn = 0;
+				Print("level 0 loaded, state " + (state = game.gameState));
+			}
 			string move = moves.Count > 0 ? moves.Peek() : null;
 			bool isItem = move != null && move != "space" && move != "a", wasUsed = isItem && Item(move).isUsed;
 			if (move == "space" || (move == "a" && Level0.granny.gameState == GrannyGrowSick.GameStates.PLAY)) {
@@ -49,11 +54,6 @@ public static class Program {
 			Host.Step(frameTime);
 			clock += frameTime;
 
-			if (game != Level0.granny) {
-				game = Level0.granny;
-				turn = 0;
-				Print("level 0 loaded, state " + (state = game.gameState));
-			}
 			if (game.gameState != state) {
 				lastChange = clock;
 				if ((state = game.gameState) == GrannyGrowSick.GameStates.END) ShowHealth();
