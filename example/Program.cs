@@ -46,7 +46,7 @@ public static class Program {
 			}
 			string move = moves.Count > 0 ? moves.Peek() : null;
 			bool isItem = move != null && move != "space" && move != "a", wasUsed = isItem && Item(move).isUsed;
-			if (move == "space" || (move == "a" && Level0.granny.gameState == GrannyGrowSick.GameStates.PLAY)) {
+			if (move == "space" || (move == "a" && game.gameState == GrannyGrowSick.GameStates.PLAY)) {
 				Host.PressKey(move == "a" ? KeyCode.A : KeyCode.Space);
 				moves.Dequeue();
 			}

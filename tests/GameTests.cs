@@ -13,17 +13,22 @@ public class GameTests {
 	static GrannyGrowSick game { get { return Level0.granny; } }
 
 	// As at the program's start: no tweens, time running, the intro shown before or not.
-	static void Load(bool introShown) {
+	static void Reset(bool introShown) {
 		HOTween.Kill();
 		Time.timeScale = 1;
 		AudioListener.pause = false;
 		typeof(GrannyGrowSick).GetField("showedIntro", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, introShown);
+	}
+
+	static void Load(bool introShown) {
+		Reset(introShown);
 		Host.RegisterLevel(0, Level0.Build);
 		Application.LoadLevel(0);
 	}
 
+	// The example loads level 0 itself.
 	static string Play(params string[] input) {
-		Load(false);
+		Reset(false);
 		StringWriter output = new StringWriter();
 		Program.Play(input, output);
 		return output.ToString();

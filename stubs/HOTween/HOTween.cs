@@ -220,6 +220,7 @@ namespace Holoville.HOTween {
 		object end;
 		bool isRelative;
 		MemberInfo member;
+		Type type;
 		float[] from, to;
 
 		internal TweenProperty(string name, object end, bool isRelative) {
@@ -230,7 +231,9 @@ namespace Holoville.HOTween {
 
 		internal void Start(object target) {
 			member = target.GetType().GetMember(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)[0];
-			object value = member is FieldInfo field ? field.GetValue(target) : ((PropertyInfo) member).GetValue(target);
+			FieldInfo field = member as FieldInfo;
+			type = field != null ? field.FieldType : ((PropertyInfo) member).PropertyType;
+			object value = field != null ? field.GetValue(target) : ((PropertyInfo) member).GetValue(target);
 			if (end is PlugVector3Path path) {
 				path.Start((Vector3) value);
 				return;
@@ -249,7 +252,6 @@ namespace Holoville.HOTween {
 			}
 			float[] value = new float[from.Length];
 			for (int i = 0; i < value.Length; i++) value[i] = from[i] + (to[i] - from[i]) * t;
-			Type type = member is FieldInfo field ? field.FieldType : ((PropertyInfo) member).PropertyType;
 			if (type == typeof(Vector3)) Set(target, new Vector3(value[0], value[1], value[2]));
 			else if (type == typeof(Color)) Set(target, new Color(value[0], value[1], value[2], value[3]));
 			else if (type == typeof(Quaternion)) Set(target, Quaternion.Euler(value[0], value[1], value[2]));
