@@ -134,6 +134,7 @@ public class GameTests {
 	public void TheSixthTurnEndsOnTheWinOrTheLoseScreen() {
 		string won = Play("Fire", "Food", "Family", "Blanket", "Ice", "Herb");
 		Assert.Contains("Congratulations!, you healed your grandma!", won);
+		Assert.Contains("health after turn 6: 94", won);
 		string lost = Play("Ice", "Herb", "Blanket", "Food", "Family", "Fire");
 		Assert.Contains("Granny stay sick, try again.", lost);
 		Assert.Contains("Fire - level: 1", lost);

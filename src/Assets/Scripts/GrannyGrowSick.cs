@@ -457,8 +457,9 @@ public class GrannyGrowSick : MonoBehaviour {
 				item.nTurn = nTurn;
 			
 				if (item.level < item.healthPoints.Length && item.healthPoints[item.level] > 0) {
+					int healPoints = item.healthPoints[item.level];
 					if (HealUpAndAnimateItem (ref item, ref sequence)) {
-						health.SetValueCurrent (Mathf.Min (health.valueCurrent + item.healthPoints[1], 100));
+						health.SetValueCurrent (Mathf.Min (health.valueCurrent + healPoints, 100));
 						if (item.level < item.healthPoints.Length) {
 							healthValue += item.healthPoints[item.level];
 						}
