@@ -139,6 +139,7 @@ public class GameTests {
 		Assert.Contains("Granny stay sick, try again.", lost);
 		Assert.Contains("Fire - level: 1", lost);
 		Assert.Contains("Herb - level: 5", lost);
+		Assert.Contains("Granny stay sick, try again.", Play("Blanket", "Food", "Herb", "Ice", "Family", "Fire"));
 	}
 
 	[Fact]

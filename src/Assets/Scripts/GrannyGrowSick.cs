@@ -474,6 +474,8 @@ public class GrannyGrowSick : MonoBehaviour {
 		
 		if (isAnimating) {
 			sequence.Play();
+		} else if (nTurn == 6) {
+			Invoke("GameOver",1);
 		}
 
 		setGrannyColor (new Color(Mathf.Min(0.375f + healthValue/100.0f, 0.8f), Mathf.Min(0.63F + healthValue/100.0f, 0.8f), Mathf.Min(0.95F + healthValue/100.0f, 0.8f)));
