@@ -29,7 +29,7 @@ public class GrannyGrowSick : MonoBehaviour {
 
 	public Texture2D buttonTexture;
 	public AnimationCurve elasticCurve;
-	[NonSerialized] ArrayList guiImages = new System.Collections.ArrayList ();
+	[NonSerialized] ArrayList guiImages = new ArrayList ();
 	public class GUI_Image {
 		public string name;
 		public Rect rect;
@@ -230,9 +230,8 @@ public class GrannyGrowSick : MonoBehaviour {
 		grannySfx.loop = true;
 		grannySfx.Play();
 		
-		float timeToWalk;
 		HOTween.To(	Granny, 
-					(timeToWalk = 3.3F),
+					3.3F,
 					new TweenParms()
 					.Prop("position", Vector3.zero)
 					.OnComplete(()=> {
@@ -384,8 +383,8 @@ public class GrannyGrowSick : MonoBehaviour {
 	
 	void createHealUp (Vector3 objPosition) {
 		Vector3 point = Camera.main.WorldToScreenPoint(objPosition);
-		int index = guiImages.Add(new GUI_Image("healupone", new Rect(point.x/wr, (h - point.y)/hr, 167, 46), healupImage));
-		GUI_Image guiImage = (GUI_Image) guiImages[index];
+		GUI_Image guiImage = new GUI_Image("healupone", new Rect(point.x/wr, (h - point.y)/hr, 167, 46), healupImage);
+		guiImages.Add(guiImage);
 		
 		HOTween.To (guiImage, 2.0F, 
 		     new TweenParms()
@@ -399,8 +398,8 @@ public class GrannyGrowSick : MonoBehaviour {
 
 	void createLevelUp (Vector3 objPosition) {
 		Vector3 point = Camera.main.WorldToScreenPoint(objPosition);
-		int index = guiImages.Add(new GUI_Image("levelupone", new Rect(point.x/wr, (h - point.y)/hr, 167, 30), levelupImage));
-		GUI_Image guiImage = (GUI_Image) guiImages[index];
+		GUI_Image guiImage = new GUI_Image("levelupone", new Rect(point.x/wr, (h - point.y)/hr, 167, 30), levelupImage);
+		guiImages.Add(guiImage);
 		
 		HOTween.To (guiImage, 4.0F, 
 		     new TweenParms()
