@@ -83,7 +83,7 @@ public class GrannyGrowSick : MonoBehaviour {
 		HeyzapAds.start("YOUR_HEYZAP_PUBLISHER_ID", 
 		                HeyzapAds.FLAG_NO_OPTIONS);
 		
-		HZInterstitialAd.AdDisplayListener listener = delegate(string adState, string adTag) {
+		HZInterstitialAd.AdDisplayListener interstitialListener = delegate(string adState, string adTag) {
 			if (adState.Equals("show")) {
 				pauseGameForAds();// the ad is starting. Stop your game engine.
 			}
@@ -112,10 +112,10 @@ public class GrannyGrowSick : MonoBehaviour {
 			
 		};
 		
-		HZInterstitialAd.setDisplayListener(listener);
+		HZInterstitialAd.setDisplayListener(interstitialListener);
 		
 		
-		HZVideoAd.AdDisplayListener listener1 = delegate(string adState, string adTag) {
+		HZVideoAd.AdDisplayListener videoListener = delegate(string adState, string adTag) {
 			if (adState.Equals("show")) {
 				pauseGameForAds();// the ad is starting. Stop your game engine.
 			}
@@ -144,7 +144,7 @@ public class GrannyGrowSick : MonoBehaviour {
 			
 		};
 		
-		HZVideoAd.setDisplayListener(listener1);
+		HZVideoAd.setDisplayListener(videoListener);
 	}
 	
 	void pauseGameForAds() {
