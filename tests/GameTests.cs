@@ -1,4 +1,4 @@
-// One short test a job of the game (../shared/jobs.md), then the rules they rest on. Each starts from a fresh load
+// One short test for each thing the game does, then the rules they rest on. Each starts from a fresh load
 // of the example's level 0 and gives input as the example does; the engine's and the game's state is static, so
 // the tests of this one class run one at a time.
 using System;
